@@ -39,14 +39,15 @@ namespace EDC.Platform.ServiceHelper
                 info.RedirectStandardOutput = true;
                 info.Arguments = "/c " + command;
                 Process exec = Process.Start(info);
+                // Both redirected streams are read while the child runs, standard error in the
+                // background, so a child that fills either pipe buffer cannot stall.
+                var errorReader = exec.StandardError.ReadToEndAsync();
+                generalReturn.Output = exec.StandardOutput.ReadToEnd();
+                generalReturn.Error = errorReader.Result;
                 if (IsWaitForExit)
                 {
-                    // Waiting before reading both redirected streams can stall if the child fills
-                    // a pipe buffer before it exits.
                     exec.WaitForExit();
                 }
-                generalReturn.Output = exec.StandardOutput.ReadToEnd();
-                generalReturn.Error = exec.StandardError.ReadToEnd();
                 generalReturn.ExitCode = exec.ExitCode;
                 exec.Close();
 

@@ -1,4 +1,5 @@
 using EDC.Platform.ServiceHelper.Models;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace EDC.Platform.ServiceHelper.Tests
@@ -34,6 +35,15 @@ namespace EDC.Platform.ServiceHelper.Tests
             Assert.Equal("broken", response.Error.Trim());
             Assert.Equal(3, response.ExitCode);
             Assert.StartsWith("Execute CMD Command failed. Exception: broken", response.ResponseMessage);
+        }
+
+        [Fact(Timeout = 30000)]
+        public async Task ExecuteCMDCommand_LargeOutput_ReturnsAllOfIt()
+        {
+            ExecuteCMDResponse response = await Task.Run(() => CommandExecutionHelper.ExecuteCMDCommand("printf %0200000d 0"));
+
+            Assert.Equal(0, response.ResponseCode);
+            Assert.Equal(200000, response.Output.Length);
         }
     }
 }
