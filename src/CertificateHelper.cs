@@ -50,7 +50,8 @@ namespace EDC.Platform.ServiceHelper
                         // The cast throws if the result is not a Signature; the catch turns that
                         // into a refusal.
                         Signature signature = (Signature)result.BaseObject;
-                        if (signature == null) { continue; }
+                        // Only a signature that verifies and chains to a trusted root counts.
+                        if (signature == null || signature.Status != SignatureStatus.Valid) { continue; }
                         X509Certificate2 signerCertificate = signature.SignerCertificate;
                         if (signerCertificate == null) { continue; }
                         string certSubject = signerCertificate.Subject;

@@ -1,6 +1,7 @@
 // Stand-in for Windows PowerShell (System.Management.Automation), a host program that this machine
 // lacks. It offers only the members the library calls and runs one command, Get-AuthenticodeSignature,
-// by reading the Authenticode signer of the file named by FilePath.
+// by verifying the Authenticode signature of the file named by FilePath with Mono's own verifier.
+using Mono.Security.Authenticode;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -54,15 +55,23 @@ namespace System.Management.Automation
                 throw new NotSupportedException($"The term '{command}' is not recognized by this stand-in.");
             }
             X509Certificate2 signer = null;
+            SignatureStatus status = SignatureStatus.NotSigned;
             try
             {
-                signer = new X509Certificate2(X509Certificate.CreateFromSignedFile((string)parameters["FilePath"]));
+                string filePath = (string)parameters["FilePath"];
+                signer = new X509Certificate2(X509Certificate.CreateFromSignedFile(filePath));
+                // The verifier checks the file hash and the signer's chain; its reason 0 means
+                // both hold, 2 that the file changed after signing.
+                AuthenticodeDeformatter verifier = new AuthenticodeDeformatter(filePath);
+                bool trusted = verifier.IsTrusted();
+                status = trusted && verifier.Reason == 0 ? SignatureStatus.Valid
+                    : verifier.Reason == 2 ? SignatureStatus.HashMismatch : SignatureStatus.NotTrusted;
             }
             catch (Exception)
             {
                 // Unsigned or unreadable file: the signature has no signer certificate.
             }
-            return new Collection<T> { (T)(object)new PSObject(new Signature(signer)) };
+            return new Collection<T> { (T)(object)new PSObject(new Signature(signer, status)) };
         }
 
         /// <summary>
@@ -95,14 +104,31 @@ namespace System.Management.Automation
     /// </summary>
     public class Signature
     {
-        internal Signature(X509Certificate2 signerCertificate)
+        internal Signature(X509Certificate2 signerCertificate, SignatureStatus status)
         {
             SignerCertificate = signerCertificate;
+            Status = status;
         }
+
+        /// <summary>
+        /// Whether the signature verifies and its signer is trusted
+        /// </summary>
+        public SignatureStatus Status { get; }
 
         /// <summary>
         /// Certificate that signed the file, or null when it is unsigned
         /// </summary>
         public X509Certificate2 SignerCertificate { get; }
+    }
+
+    /// <summary>
+    /// Outcome of verifying a signature
+    /// </summary>
+    public enum SignatureStatus
+    {
+        Valid,
+        NotSigned,
+        HashMismatch,
+        NotTrusted
     }
 }
