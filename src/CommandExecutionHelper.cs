@@ -52,7 +52,7 @@ namespace EDC.Platform.ServiceHelper
                 exec.Close();
 
                 // Any text on standard error counts as failure even when the exit code is zero.
-                if (generalReturn.ExitCode > 0 || !string.IsNullOrEmpty(generalReturn.Error))
+                if (generalReturn.ExitCode != 0 || !string.IsNullOrEmpty(generalReturn.Error))
                 {
                     // Thrown only to reach the catch, which turns it into a ResponseCode of -1
                     // while keeping Output, Error and ExitCode.
