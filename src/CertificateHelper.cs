@@ -151,7 +151,7 @@ namespace EDC.Platform.ServiceHelper
                     if (installCertResponse.ResponseCode == 0)
                     {
                         // ServerHash is null when the registry base was empty, so BindCertToPort
-                        // then rejects the request and only its message is appended.
+                        // then rejects the request, its message is appended and the install fails.
                         WinResponseBase bindCertResponse = BindCertToPort(portNumber, installCertResponse.ServerHash, productId);
                         generalReturn.ResponseMessage += bindCertResponse.ResponseMessage;
 
@@ -162,9 +162,9 @@ namespace EDC.Platform.ServiceHelper
                             generalReturn.ResponseMessage += firewallAddResponse.ResponseMessage;
                         }
 
-                        // Set to success once the certificate is installed, even if binding or the
-                        // firewall rule failed; those outcomes appear only in the message.
-                        generalReturn.ResponseCode = 0;
+                        // Succeeds only when the port is bound; a failed firewall rule appears only in
+                        // the message.
+                        generalReturn.ResponseCode = bindCertResponse.ResponseCode;
                         // Removes tabs and line breaks taken from command output so the combined
                         // message stays on one line.
                         generalReturn.ResponseMessage = Regex.Replace(generalReturn.ResponseMessage, @"\t|\n|\r", "");
@@ -266,7 +266,12 @@ namespace EDC.Platform.ServiceHelper
             try
             {
                 //install certificate
-                ExecuteBatch(Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + "\\Certificate\\InstallCert.bat");
+                WinResponseBase batchResponse = ExecuteBatch(Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + "\\Certificate\\InstallCert.bat");
+                if (batchResponse.ResponseCode != 0)
+                {
+                    response.ResponseMessage = batchResponse.ResponseMessage;
+                    return response;
+                }
                 //read certificate file
                 string caCertifcatePath = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + "\\Certificate\\WelnetorRootCA.pfx";
                 // The batch file's exit status is not examined, so a failed import is not detected
