@@ -358,9 +358,9 @@ namespace EDC.Platform.ServiceHelper
                 generalReturn = bindingResponse;
                 //format result to remove spaces and \n
                 bindingResponse.Output = Regex.Replace(bindingResponse.Output, @"\t|\n|\r", "");
-                // Overwrites the helper's own message, so even a failed netsh call reports
-                // "BindCertToPort done".
-                generalReturn.ResponseMessage = $"BindCertToPort done, Output: '{bindingResponse.Output}'.";
+                generalReturn.ResponseMessage = generalReturn.ResponseCode == 0
+                    ? $"BindCertToPort done, Output: '{bindingResponse.Output}'."
+                    : $"BindCertToPort failed, Output: '{bindingResponse.Output}'.";
             }
             catch (Exception ex)
             {
@@ -557,6 +557,7 @@ namespace EDC.Platform.ServiceHelper
                 {
                     process.WaitForExit();
                 }
+                process.Close();
                 // Success means only that the process started; its exit code is never checked.
                 generalReturn.ResponseCode = 0;
                 generalReturn.ResponseMessage = "";
