@@ -596,7 +596,7 @@ namespace EDC.Platform.ServiceHelper
                 X509Store certStore = new X509Store(StoreName.My, StoreLocation.LocalMachine);
                 certStore.Open(OpenFlags.ReadWrite | OpenFlags.IncludeArchived);
                 // Finds the server certificate by the thumbprint saved during install; if the
-                // registry read fails, no certificate is removed and the store is left open.
+                // registry read fails, no certificate is removed.
                 RegistryResponseData hashData = WinRegHelper.Instance.GetRegistryData(new RegistryRequest()
                 {
                     ComponentName = registryBase,
@@ -604,20 +604,19 @@ namespace EDC.Platform.ServiceHelper
                 });
                 if (hashData.ResponseCode == 0)
                 {
-                    // With validOnly set to true only certificates that pass chain validation are
-                    // found, so an invalid or expired certificate stays in the store.
+                    // validOnly is false so that an expired or untrusted certificate is removed too.
                     foreach (X509Certificate2 cert in certStore.Certificates.Find(
                     X509FindType.FindByThumbprint,
                     hashData.Value,
-                    true)
+                    false)
                     )
                     {
                         Console.WriteLine(cert.SubjectName.Name);
                         certStore.Remove(cert);
                     }
-                    certStore.Close();
                     Logger.Instance.Info("certificate Removed");
                 }
+                certStore.Close();
                 Logger.Instance.Info("Removing firewall");
                 if (IsSafeCommandArgument(port) && IsSafeCommandArgument(serviceName))
                 {
