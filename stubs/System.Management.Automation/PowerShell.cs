@@ -58,18 +58,19 @@ namespace System.Management.Automation
             SignatureStatus status = SignatureStatus.NotSigned;
             try
             {
-                string filePath = (string)parameters["FilePath"];
-                signer = new X509Certificate2(X509Certificate.CreateFromSignedFile(filePath));
-                // The verifier checks the file hash and the signer's chain; its reason 0 means
-                // both hold, 2 that the file changed after signing.
-                AuthenticodeDeformatter verifier = new AuthenticodeDeformatter(filePath);
-                bool trusted = verifier.IsTrusted();
-                status = trusted && verifier.Reason == 0 ? SignatureStatus.Valid
-                    : verifier.Reason == 2 ? SignatureStatus.HashMismatch : SignatureStatus.NotTrusted;
+                AuthenticodeDeformatter verifier = new AuthenticodeDeformatter((string)parameters["FilePath"]);
+                if (verifier.SigningCertificate != null)
+                {
+                    signer = new X509Certificate2(verifier.SigningCertificate.RawData);
+                    // IsTrusted checks the signer's chain and sets Reason: 0 when the file hash
+                    // and chain both hold, 2 when the file changed after signing.
+                    status = verifier.IsTrusted() && verifier.Reason == 0 ? SignatureStatus.Valid
+                        : verifier.Reason == 2 ? SignatureStatus.HashMismatch : SignatureStatus.NotTrusted;
+                }
             }
             catch (Exception)
             {
-                // Unsigned or unreadable file: the signature has no signer certificate.
+                // Unreadable file: the signature has no signer certificate.
             }
             return new Collection<T> { (T)(object)new PSObject(new Signature(signer, status)) };
         }
