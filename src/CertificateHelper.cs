@@ -147,7 +147,7 @@ namespace EDC.Platform.ServiceHelper
                     // Deletes the extracted files right after use so they do not stay on disk
                     // while the binding and firewall steps run; the finally block repeats this for
                     // the early-exit and exception paths.
-                    DeleteThirdPartInstallers();
+                    DeleteThirdPartyInstallers();
                     if (installCertResponse.ResponseCode == 0)
                     {
                         // ServerHash is null when the registry base was empty, so BindCertToPort
@@ -177,7 +177,7 @@ namespace EDC.Platform.ServiceHelper
             }
             finally
             {
-                DeleteThirdPartInstallers();
+                DeleteThirdPartyInstallers();
             }
             return generalReturn;
         }
@@ -225,7 +225,7 @@ namespace EDC.Platform.ServiceHelper
         /// <summary>
         /// Delete third party installers
         /// </summary>
-        private static void DeleteThirdPartInstallers()
+        private static void DeleteThirdPartyInstallers()
         {
             try
             {
@@ -239,7 +239,7 @@ namespace EDC.Platform.ServiceHelper
             }
             catch (Exception ex)
             {
-                Logger.Instance.Error($"DeleteThirdPartInstallers failed. Error: {ex.Message}");
+                Logger.Instance.Error($"DeleteThirdPartyInstallers failed. Error: {ex.Message}");
             }
         }
 
