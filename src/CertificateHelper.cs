@@ -273,10 +273,10 @@ namespace EDC.Platform.ServiceHelper
                     return response;
                 }
                 //read certificate file
-                string caCertifcatePath = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + "\\Certificate\\WelnetorRootCA.pfx";
+                string caCertificatePath = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + "\\Certificate\\WelnetorRootCA.pfx";
                 // The batch file's exit status is not examined, so a failed import is not detected
                 // here.
-                string serverCertifcatePath = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + "\\Certificate\\WelnetorEDCServer.pfx";
+                string serverCertificatePath = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory) + "\\Certificate\\WelnetorEDCServer.pfx";
 
                 //check if registry base is null! 
                 if (string.IsNullOrWhiteSpace(registryBase))
@@ -290,7 +290,7 @@ namespace EDC.Platform.ServiceHelper
                 }
 
                 //Fetch CA certifcate hash
-                X509Certificate2 caCertificate = new X509Certificate2(caCertifcatePath, ServiceHelperConstant.CertificatePassword);
+                X509Certificate2 caCertificate = new X509Certificate2(caCertificatePath, ServiceHelperConstant.CertificatePassword);
                 string caHash = caCertificate.Thumbprint;
                 //save in registry
                 WinRegHelper.Instance.SaveRegistryData(new SaveRegistryRequest()
@@ -301,7 +301,7 @@ namespace EDC.Platform.ServiceHelper
                 });
 
                 //Fetch server certificate hash
-                X509Certificate2 serverCertificate = new X509Certificate2(serverCertifcatePath, ServiceHelperConstant.CertificatePassword);
+                X509Certificate2 serverCertificate = new X509Certificate2(serverCertificatePath, ServiceHelperConstant.CertificatePassword);
                 // The thumbprint is both saved for uninstall and returned for the HTTP binding.
                 response.ServerHash = serverCertificate.Thumbprint;
                 //save in registry
