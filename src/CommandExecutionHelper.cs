@@ -31,7 +31,7 @@ namespace EDC.Platform.ServiceHelper
             {
                 // Runs through cmd.exe /c, so the command text is parsed by the shell; callers
                 // must keep user values free of shell characters.
-                ProcessStartInfo info = new ProcessStartInfo() { };
+                ProcessStartInfo info = new ProcessStartInfo();
                 info.FileName = "cmd.exe";
                 info.CreateNoWindow = true;
                 info.UseShellExecute = false;
@@ -59,7 +59,6 @@ namespace EDC.Platform.ServiceHelper
                     throw new Exception(generalReturn.Error + Environment.NewLine + generalReturn);
                 }
 
-                exec = null;
                 generalReturn.ResponseCode = 0;
                 generalReturn.ResponseMessage = generalReturn.Output;
             }
